@@ -50,8 +50,10 @@ namespace Blazor.Common.Analyzers
             foreach (var diagnostic in context.Diagnostics)
             {
                 // FindNode returns the node whose span covers the diagnostic span, which may be a
-                // parent or a different kind of node, hence the type test below.
-                var node = root.FindNode(diagnostic.Location.SourceSpan);
+                // parent or a different kind of node, hence the type test below. Of nodes with the
+                // same span it takes the innermost, so an object creation that is a whole argument
+                // is found rather than the argument around it.
+                var node = root.FindNode(diagnostic.Location.SourceSpan, getInnermostNodeForTie: true);
 
                 if (node is ObjectCreationExpressionSyntax potentialSyntaxNode)
                 {

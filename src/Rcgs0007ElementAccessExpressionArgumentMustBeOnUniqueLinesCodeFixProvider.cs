@@ -50,7 +50,7 @@ namespace Blazor.Common.Analyzers
             {
                 // The located node can be wider than the diagnostic span, so only an indexer
                 // access itself is accepted.
-                var node = root.FindNode(diagnostic.Location.SourceSpan);
+                var node = root.FindNode(diagnostic.Location.SourceSpan, getInnermostNodeForTie: true);
 
                 if (node is ElementAccessExpressionSyntax potentialSyntaxNode)
                 {

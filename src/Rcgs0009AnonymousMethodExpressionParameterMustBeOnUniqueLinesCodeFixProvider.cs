@@ -49,8 +49,9 @@ namespace Blazor.Common.Analyzers
             foreach (var diagnostic in context.Diagnostics)
             {
                 // The covering node can be an ancestor of the flagged one, so only an anonymous
-                // method is matched.
-                var node = root.FindNode(diagnostic.Location.SourceSpan);
+                // method is matched. Of nodes with the same span the innermost is taken, so an
+                // anonymous method that is a whole argument is found rather than the argument.
+                var node = root.FindNode(diagnostic.Location.SourceSpan, getInnermostNodeForTie: true);
 
                 // Anonymous methods written as delegate { } have no parameter list, which is why
                 // the selector below uses a null-conditional access.

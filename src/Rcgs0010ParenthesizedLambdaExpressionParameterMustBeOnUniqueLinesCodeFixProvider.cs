@@ -48,8 +48,9 @@ namespace Blazor.Common.Analyzers
             foreach (var diagnostic in context.Diagnostics)
             {
                 // FindNode may give back a wider node than the flagged lambda, so the kind is
-                // checked first.
-                var node = root.FindNode(diagnostic.Location.SourceSpan);
+                // checked first. Of nodes with the same span the innermost is taken, so a lambda
+                // that is a whole argument is found rather than the argument.
+                var node = root.FindNode(diagnostic.Location.SourceSpan, getInnermostNodeForTie: true);
 
                 if (node is ParenthesizedLambdaExpressionSyntax potentialSyntaxNode)
                 {

@@ -35,7 +35,7 @@ namespace Blazor.Common.Analyzers
             {
                 var diagnosticSpan = diagnostic.Location.SourceSpan;
 
-                var node = root.FindNode(diagnosticSpan);
+                var node = root.FindNode(diagnosticSpan, getInnermostNodeForTie: true);
 
                 // FindNode returns the node covering the diagnostic span; only a target-typed new
                 // expression is handled.
