@@ -544,18 +544,16 @@ namespace Blazor.Common.Analyzers.Tests
         /// Runs the analyzer on the source, checks the diagnostics against its markup, and applies
         /// the code fix and Fix All the way the IDE joins them.
         /// </summary>
-        internal static Task VerifyAsync<TAnalyzer, TCodeFix>(string source, string fixedSource, params DiagnosticResult[] expected)
+        private static Task VerifyAsync<TAnalyzer, TCodeFix>(string source, string fixedSource)
             where TAnalyzer : DiagnosticAnalyzer, new()
             where TCodeFix : CodeFixProvider, new()
         {
-            var test = new CSharpCodeFixTest<TAnalyzer, TCodeFix, DefaultVerifier>
+            return new CSharpCodeFixTest<TAnalyzer, TCodeFix, DefaultVerifier>
             {
                 TestCode = source,
                 FixedCode = fixedSource,
                 ReferenceAssemblies = ReferenceAssemblies.Net.Net80,
-            };
-            test.ExpectedDiagnostics.AddRange(expected);
-            return test.RunAsync();
+            }.RunAsync();
         }
     }
 }
