@@ -39,13 +39,13 @@ namespace Blazor.Common.Analyzers
 
                 // FindNode returns the node covering the diagnostic span; anything but a class
                 // declaration is skipped.
-                if (!(node is ClassDeclarationSyntax invocation))
+                if (!(node is ClassDeclarationSyntax syntaxNode))
                     continue;
 
                 context.RegisterCodeFix(
                     CodeAction.Create(
                         title: CodeFixResources.RCGS0001CodeFixTitle,
-                        createChangedDocument: _ => FixAsync(context.Document, root, invocation),
+                        createChangedDocument: _ => FixAsync(context.Document, root, syntaxNode),
                         equivalenceKey: nameof(Rcgs0012ClassDeclarationParameterMustBeOnUniqueLinesCodeFixProvider) + "-Add"),
                     diagnostic);
                 return;

@@ -39,13 +39,13 @@ namespace Blazor.Common.Analyzers
 
                 // FindNode returns the node covering the diagnostic span; anything but a struct
                 // declaration is skipped.
-                if (!(node is StructDeclarationSyntax invocation))
+                if (!(node is StructDeclarationSyntax syntaxNode))
                     continue;
 
                 context.RegisterCodeFix(
                     CodeAction.Create(
                         title: CodeFixResources.RCGS0001CodeFixTitle,
-                        createChangedDocument: _ => FixAsync(context.Document, root, invocation),
+                        createChangedDocument: _ => FixAsync(context.Document, root, syntaxNode),
                         equivalenceKey: nameof(Rcgs0013StructDeclarationParameterMustBeOnUniqueLinesCodeFixProvider) + "-Add"),
                     diagnostic);
                 return;

@@ -39,13 +39,13 @@ namespace Blazor.Common.Analyzers
 
                 // FindNode returns the node covering the diagnostic span; only a target-typed new
                 // expression is handled.
-                if (!(node is ImplicitObjectCreationExpressionSyntax invocation))
+                if (!(node is ImplicitObjectCreationExpressionSyntax syntaxNode))
                     continue;
 
                 context.RegisterCodeFix(
                     CodeAction.Create(
                         title: CodeFixResources.RCGS0001CodeFixTitle,
-                        createChangedDocument: _ => FixAsync(context.Document, root, invocation),
+                        createChangedDocument: _ => FixAsync(context.Document, root, syntaxNode),
                         equivalenceKey: nameof(Rcgs0014ImplicitObjectCreationExpressionArgumentMustBeOnUniqueLinesCodeFixProvider) + "-Add"),
                     diagnostic);
                 return;

@@ -39,13 +39,13 @@ namespace Blazor.Common.Analyzers
 
                 // FindNode returns the node covering the diagnostic span; only a base or this
                 // constructor initializer is handled.
-                if (!(node is ConstructorInitializerSyntax invocation))
+                if (!(node is ConstructorInitializerSyntax syntaxNode))
                     continue;
 
                 context.RegisterCodeFix(
                     CodeAction.Create(
                         title: CodeFixResources.RCGS0001CodeFixTitle,
-                        createChangedDocument: _ => FixAsync(context.Document, root, invocation),
+                        createChangedDocument: _ => FixAsync(context.Document, root, syntaxNode),
                         equivalenceKey: nameof(Rcgs0015ConstructorInitializerArgumentMustBeOnUniqueLinesCodeFixProvider) + "-Add"),
                     diagnostic);
                 return;
