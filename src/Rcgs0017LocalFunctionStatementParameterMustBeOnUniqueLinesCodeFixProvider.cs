@@ -68,11 +68,11 @@ namespace Blazor.Common.Analyzers
             // A local function with no parameter list gives a null selector result, which the
             // helper is expected to report as null. Otherwise the open paren's trailing trivia
             // becomes the end of line, pushing the first parameter onto its own line.
-            var maybeNodes = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
+            var maybeNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
                 SyntaxFactory.ParameterList(parameters).WithOpenParenToken(a.ParameterList!.OpenParenToken.WithTrailingTrivia(endOfLine))));
             // When no conversion happened, the original node replaces itself, which leaves the
             // tree as it was.
-            var replacement = maybeNodes ?? node;
+            var replacement = maybeNode ?? node;
 
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, replacement)));
         }

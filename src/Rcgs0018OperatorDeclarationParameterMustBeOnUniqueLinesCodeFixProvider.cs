@@ -68,11 +68,11 @@ namespace Blazor.Common.Analyzers
             // The rebuilt parameter list takes the open paren from the old list with the end of
             // line appended. The null-forgiving access depends on the selector having found a
             // parameter list before this lambda runs.
-            var maybeNodes = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
+            var maybeNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
                 SyntaxFactory.ParameterList(parameters).WithOpenParenToken(a.ParameterList!.OpenParenToken.WithTrailingTrivia(endOfLine))));
             // A null helper result falls back to the untouched node, so ReplaceNode then makes no
             // textual change.
-            var replacement = maybeNodes ?? node;
+            var replacement = maybeNode ?? node;
 
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, replacement)));
         }

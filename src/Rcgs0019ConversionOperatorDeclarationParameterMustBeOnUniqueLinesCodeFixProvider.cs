@@ -68,11 +68,11 @@ namespace Blazor.Common.Analyzers
             // The line ending is taken with elastic trivia allowed, so a formatter may still
             // adjust it. The open paren's trailing trivia is replaced by that line ending, which
             // places the first parameter on a new line.
-            var maybeNodes = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
+            var maybeNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ParameterList?.Parameters, (a, parameters) => a.WithParameterList(
                 SyntaxFactory.ParameterList(parameters).WithOpenParenToken(a.ParameterList!.OpenParenToken.WithTrailingTrivia(endOfLine))));
             // When the helper converts nothing, the declaration is kept as is and the returned
             // document matches the input text.
-            var replacement = maybeNodes ?? node;
+            var replacement = maybeNode ?? node;
 
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, replacement)));
         }

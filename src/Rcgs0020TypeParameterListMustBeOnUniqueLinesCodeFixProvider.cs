@@ -65,12 +65,12 @@ namespace Blazor.Common.Analyzers
         {
             // Unlike the paren-based fixes, elastic trivia is not allowed here, so the line ending
             // after the less-than token is fixed text rather than a formatter hint.
-            var withOpeningAndClosingCurlyBracesOnSeperateLines = UniqueLineCodeFixerHelper.GetEndOfLine(node, useElasticIfAvailable: false);
-            var maybeNode = UniqueLineCodeFixerHelper.SplitEntriesOntoOwnLines(node, node.Parameters);
+            var endOfLine = UniqueLineCodeFixerHelper.GetEndOfLine(node, useElasticIfAvailable: false);
+            var maybeParameters = UniqueLineCodeFixerHelper.SplitEntriesOntoOwnLines(node, node.Parameters);
             // A null result leaves the node unchanged. Otherwise a new list is built from the
             // split entries, with the original less-than token plus the line ending and the
             // original greater-than token, so their other trivia carries over.
-            var replacement = maybeNode is not null ? SyntaxFactory.TypeParameterList(maybeNode.Value).WithLessThanToken(node.LessThanToken.WithTrailingTrivia(withOpeningAndClosingCurlyBracesOnSeperateLines)).WithGreaterThanToken(node.GreaterThanToken) : node;
+            var replacement = maybeParameters is not null ? SyntaxFactory.TypeParameterList(maybeParameters.Value).WithLessThanToken(node.LessThanToken.WithTrailingTrivia(endOfLine)).WithGreaterThanToken(node.GreaterThanToken) : node;
 
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, replacement)));
         }

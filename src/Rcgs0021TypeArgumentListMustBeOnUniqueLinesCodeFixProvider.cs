@@ -66,12 +66,12 @@ namespace Blazor.Common.Analyzers
         {
             // No elastic trivia is used, so a later formatting pass will not collapse the break
             // placed after the less-than token.
-            var withOpeningAndClosingCurlyBracesOnSeperateLines = UniqueLineCodeFixerHelper.GetEndOfLine(node, useElasticIfAvailable: false);
-            var maybeNode = UniqueLineCodeFixerHelper.SplitEntriesOntoOwnLines(node, node.Arguments);
+            var endOfLine = UniqueLineCodeFixerHelper.GetEndOfLine(node, useElasticIfAvailable: false);
+            var maybeArguments = UniqueLineCodeFixerHelper.SplitEntriesOntoOwnLines(node, node.Arguments);
             // When splitting gives nothing, the original argument list is kept. Otherwise both
             // angle-bracket tokens are reused, and the less-than token gets the line ending as
             // trailing trivia so the first argument starts on its own line.
-            var replacement = maybeNode is not null ? SyntaxFactory.TypeArgumentList(maybeNode.Value).WithLessThanToken(node.LessThanToken.WithTrailingTrivia(withOpeningAndClosingCurlyBracesOnSeperateLines)).WithGreaterThanToken(node.GreaterThanToken) : node;
+            var replacement = maybeArguments is not null ? SyntaxFactory.TypeArgumentList(maybeArguments.Value).WithLessThanToken(node.LessThanToken.WithTrailingTrivia(endOfLine)).WithGreaterThanToken(node.GreaterThanToken) : node;
 
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, replacement)));
         }
