@@ -82,7 +82,7 @@ namespace Blazor.Common.Analyzers
             var newNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(
                               node,
                               a => a.ArgumentList?.Arguments,
-                              (a, parameters) => a.WithArgumentList(SyntaxFactory.BracketedArgumentList(parameters).WithOpenBracketToken(a.ArgumentList.OpenBracketToken.WithTrailingTrivia(endOfLineTrivia)))) ?? node;
+                              (a, arguments) => a.WithArgumentList(SyntaxFactory.BracketedArgumentList(arguments).WithOpenBracketToken(a.ArgumentList.OpenBracketToken.WithTrailingTrivia(endOfLineTrivia)))) ?? node;
 
             // Return the document with replaced node.
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, newNode)));

@@ -83,7 +83,7 @@ namespace Blazor.Common.Analyzers
             var newNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(
                               node,
                               a => a.ArgumentList?.Arguments,
-                              (a, parameters) => a.WithArgumentList(SyntaxFactory.AttributeArgumentList(parameters).WithOpenParenToken(a.ArgumentList!.OpenParenToken.WithTrailingTrivia(endOfLineTrivia)))) ?? node;
+                              (a, arguments) => a.WithArgumentList(SyntaxFactory.AttributeArgumentList(arguments).WithOpenParenToken(a.ArgumentList!.OpenParenToken.WithTrailingTrivia(endOfLineTrivia)))) ?? node;
 
             // Return the document with replaced node.
             return Task.FromResult(document.WithSyntaxRoot(root.ReplaceNode(node, newNode)));

@@ -62,7 +62,7 @@ namespace Blazor.Common.Analyzers
             // leaves the expression unchanged through the ??.
             var newNode =
                 node.ConvertNodeIfAble(x => x.ArgumentList?.Arguments,
-                        (x, parameters) => x.WithArgumentList(SyntaxFactory.ArgumentList(parameters)
+                        (x, arguments) => x.WithArgumentList(SyntaxFactory.ArgumentList(arguments)
                             .WithOpenParenToken(x.ArgumentList.OpenParenToken.WithTrailingTrivia(eol)))) ??
                 node;
 

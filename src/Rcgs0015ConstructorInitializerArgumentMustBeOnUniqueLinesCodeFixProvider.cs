@@ -62,7 +62,7 @@ namespace Blazor.Common.Analyzers
             // initializer unchanged through the ??.
             var newNode =
                 node.ConvertNodeIfAble(a => a.ArgumentList?.Arguments,
-                        (a, parameters) => a.WithArgumentList(SyntaxFactory.ArgumentList(parameters)
+                        (a, arguments) => a.WithArgumentList(SyntaxFactory.ArgumentList(arguments)
                             .WithOpenParenToken(a.ArgumentList.OpenParenToken.WithTrailingTrivia(eol)))) ??
                 node;
 

@@ -69,8 +69,8 @@ namespace Blazor.Common.Analyzers
             // The open paren keeps its own token but gets the end of line as trailing trivia, so
             // the first argument starts on a new line. The null-forgiving operator rests on the
             // selector having yielded arguments.
-            var maybeNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ArgumentList?.Arguments, (a, parameters) => a.WithArgumentList(
-                SyntaxFactory.ArgumentList(parameters).WithOpenParenToken(a.ArgumentList!.OpenParenToken.WithTrailingTrivia(endOfLine))));
+            var maybeNode = UniqueLineCodeFixerHelper.ConvertNodeIfAble(node, static a => a.ArgumentList?.Arguments, (a, arguments) => a.WithArgumentList(
+                SyntaxFactory.ArgumentList(arguments).WithOpenParenToken(a.ArgumentList!.OpenParenToken.WithTrailingTrivia(endOfLine))));
             // A null result from the helper means nothing was converted, and the node is put back
             // unchanged, so the document is still returned.
             var replacement = maybeNode ?? node;
