@@ -19,7 +19,7 @@ namespace Blazor.Common.Analyzers
         /// <summary>
         /// Gets a value indicating which diagnostics this code fix addresses.
         /// </summary>
-        public override System.Collections.Immutable.ImmutableArray<string> FixableDiagnosticIds => System.Collections.Immutable.ImmutableArray.Create("RCGS0008");
+        public override System.Collections.Immutable.ImmutableArray<string> FixableDiagnosticIds => System.Collections.Immutable.ImmutableArray.Create(Rcgs0008AttributeArgumentMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// Gets the provider used to fix all occurrences.

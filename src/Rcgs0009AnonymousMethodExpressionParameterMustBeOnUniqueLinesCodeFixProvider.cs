@@ -19,7 +19,7 @@ namespace Blazor.Common.Analyzers
         /// <summary>
         /// Gets a value indicating which diagnostics this code fix addresses.
         /// </summary>
-        public override System.Collections.Immutable.ImmutableArray<string> FixableDiagnosticIds => System.Collections.Immutable.ImmutableArray.Create("RCGS0009");
+        public override System.Collections.Immutable.ImmutableArray<string> FixableDiagnosticIds => System.Collections.Immutable.ImmutableArray.Create(Rcgs0009AnonymousMethodExpressionParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// Gets the provider used to fix all occurrences.

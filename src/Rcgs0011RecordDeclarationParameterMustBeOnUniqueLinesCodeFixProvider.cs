@@ -18,7 +18,7 @@ namespace Blazor.Common.Analyzers
     [Shared]
     public sealed class Rcgs0011RecordDeclarationParameterMustBeOnUniqueLinesCodeFixProvider : CodeFixProvider
     {
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0011");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0011RecordDeclarationParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// BatchFixer merges the per-diagnostic edits when every RCGS0011 occurrence is fixed at

@@ -18,7 +18,7 @@ namespace Blazor.Common.Analyzers
     [Shared]
     public sealed class Rcgs0012ClassDeclarationParameterMustBeOnUniqueLinesCodeFixProvider : CodeFixProvider
     {
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0012");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0012ClassDeclarationParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// BatchFixer merges the per-diagnostic edits when every RCGS0012 occurrence is fixed at

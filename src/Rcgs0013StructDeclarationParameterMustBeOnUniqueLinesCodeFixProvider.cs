@@ -18,7 +18,7 @@ namespace Blazor.Common.Analyzers
     [Shared]
     public sealed class Rcgs0013StructDeclarationParameterMustBeOnUniqueLinesCodeFixProvider : CodeFixProvider
     {
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0013");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0013StructDeclarationParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// BatchFixer merges the per-diagnostic edits when every RCGS0013 occurrence is fixed at

@@ -18,7 +18,7 @@ namespace Blazor.Common.Analyzers
     [Shared]
     public sealed class Rcgs0014ImplicitObjectCreationExpressionArgumentMustBeOnUniqueLinesCodeFixProvider : CodeFixProvider
     {
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0014");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0014ImplicitObjectCreationExpressionArgumentMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// BatchFixer merges the per-diagnostic edits when every RCGS0014 occurrence is fixed at

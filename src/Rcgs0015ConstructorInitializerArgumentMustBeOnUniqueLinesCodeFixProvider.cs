@@ -18,7 +18,7 @@ namespace Blazor.Common.Analyzers
     [Shared]
     public sealed class Rcgs0015ConstructorInitializerArgumentMustBeOnUniqueLinesCodeFixProvider : CodeFixProvider
     {
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0015");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0015ConstructorInitializerArgumentMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// BatchFixer merges the per-diagnostic edits when every RCGS0015 occurrence is fixed at

@@ -19,7 +19,7 @@ namespace Blazor.Common.Analyzers
         /// <summary>
         /// Gets the fixable diagnostic ids.
         /// </summary>
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0018");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0018OperatorDeclarationParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// Gets the fix all provider.

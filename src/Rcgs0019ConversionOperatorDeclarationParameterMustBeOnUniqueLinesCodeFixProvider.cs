@@ -19,7 +19,7 @@ namespace Blazor.Common.Analyzers
         /// <summary>
         /// Gets the fixable diagnostic ids.
         /// </summary>
-        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create("RCGS0019");
+        public override ImmutableArray<string> FixableDiagnosticIds => ImmutableArray.Create(Rcgs0019ConversionOperatorDeclarationParameterMustBeOnUniqueLinesAnalyzer.DiagnosticId);
 
         /// <summary>
         /// Gets the fix all provider.
